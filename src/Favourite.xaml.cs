@@ -1,9 +1,5 @@
 using DLToolkit.Forms.Controls;
-using PririDor.Helper;
 using PririDor.Model;
-using PririDor.Se;
-using PririDor.Specific;
-using PririDor.ViewModel;
 using Newtonsoft.Json;
 using Rg.Plugins.Popup.Extensions;
 using System;
@@ -87,12 +83,12 @@ namespace PririDor
         {
         }
 
-        public void OnFavouriteTapped(View view)
+        public void OnFavouriteTapped(object sender, EventArgs e)
         {
             string Service_ID;
 
             // ClassId carries the Service_ID bound on each card in the XAML template.
-            Service_ID = view.ClassId;
+            Service_ID = ((View)sender).ClassId;
 
             // SubService receives five slots but only the first three are filled; with no matching
             // id all stay null.

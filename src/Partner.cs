@@ -16,7 +16,6 @@ using Plugin.Media;
 using Plugin.Media.Abstractions;
 using PririDor.Model;
 using System.Threading.Tasks;
-using PririDor.Droid;
 using System.Collections.Specialized;
 using Rg.Plugins.Popup.Extensions;
 

@@ -120,7 +120,7 @@ namespace PririDor
             Totalcosts.Text = "₹" + Convert.ToString(Totalcost);
         }
 
-        void Subservicelisttap(View view)
+        void Subservicelisttap(object sender, EventArgs args)
         {
             try
             {
