@@ -27,7 +27,7 @@ namespace PririDor
             get { return orderListItems; }
             set { orderListItems = value; }
         }
-        string[] servdetails = new string[4];
+        string[] servdetails = new string[5];
 
         public OrderPage()
         {

@@ -45,6 +45,7 @@ namespace PririDor
             InitializeComponent ();
 			_partnermPopup = new PartnerPopup ();
 			RegisterLink.Clicked += RegisterLink_Clicked;
+			savepropic.Clicked += async (s, e) => await ImageUploadlink_Clicked(s, e);
 
 
 			PartnerName.Text = UserName;

@@ -19,6 +19,9 @@ public static class Screen
     static List<Item> items = new();
     static List<Page> tabs = new();
 
+    /// <summary>The pages that make up the screen, from MainPage to the top one.</summary>
+    public static List<Page> Shown { get; private set; } = new();
+
     static Screen()
     {
         MessagingCenter.Subscribe<Page, AlertArguments>(typeof(Screen), Page.AlertSignalName, (page, alert) => dialogs.Add(alert));
@@ -51,10 +54,15 @@ public static class Screen
                 break;
         }
         if (PopupNavigation.PopupStack.Count > 0)
+        {
             chain.Add(page = PopupNavigation.PopupStack[^1]);
+            tabbed = null;
+            carousel = null;
+        }
         // A page gets its platform once it is shown, which also sends its pending alerts.
         foreach (var shown in chain)
             platformEnabled.SetValue(shown, true);
+        Shown = chain;
         return page;
     }
 
@@ -72,7 +80,7 @@ public static class Screen
         tabs = tabbed?.Children.ToList() ?? carousel?.Children.Cast<Page>().ToList() ?? new List<Page>();
         if (tabs.Count > 0)
             text.AppendLine((tabbed != null ? "tabs: " : "slides: ") + string.Join("  ", tabs.Select((t, i) => $"{i + 1}{((tabbed?.CurrentPage ?? carousel.CurrentPage) == t ? "*" : "")} {t.Title}".TrimEnd())));
-        Walk(page, "", Names(page), text);
+        Walk(page, "", Names(), text);
         switch (Dialog)
         {
             case AlertArguments alert:
@@ -91,8 +99,9 @@ public static class Screen
         return items.Count;
     }
 
-    static Dictionary<Element, string> Names(Page page) => page.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
-        .Select(f => (f.Name, Value: f.GetValue(page) as Element)).Where(f => f.Value != null).GroupBy(f => f.Value).ToDictionary(g => g.Key, g => g.First().Name);
+    // The x:Name of an element is the name of the page's field that holds it.
+    static Dictionary<Element, string> Names() => Shown.SelectMany(page => page.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
+        .Select(f => (f.Name, Value: f.GetValue(page) as Element))).Where(f => f.Value != null).GroupBy(f => f.Value).ToDictionary(g => g.Key, g => g.First().Name);
 
     static bool HasTap(Element element) => element is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().Any();
 
