@@ -142,12 +142,12 @@ public class PropertyStore : IDeserializer
     }
 }
 
-public static class Phone
+public static class PhoneHost
 {
     /// <summary>Starts the platform on the calling thread, which becomes the phone's main thread.</summary>
     public static PlatformServices Start(string server, string store, string photo)
     {
-        var loop = new MainLoop();
+        var loop = Loop = new MainLoop();
         SynchronizationContext.SetSynchronizationContext(loop);
         var services = new PlatformServices(loop);
         Device.PlatformServices = services;
@@ -164,5 +164,5 @@ public static class Phone
         return services;
     }
 
-    public static MainLoop Loop => (MainLoop)SynchronizationContext.Current;
+    public static MainLoop Loop { get; private set; }
 }

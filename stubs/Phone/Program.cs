@@ -14,10 +14,10 @@ string Option(string name, string fallback)
     return at >= 0 && at + 1 < args.Length ? args[at + 1] : fallback;
 }
 
-Phone.Start(Option("--server", null), Option("--store", "priridor.properties.json"), Option("--photo", null));
+PhoneHost.Start(Option("--server", null), Option("--store", "priridor.properties.json"), Option("--photo", null));
 void Settle()
 {
-    if (!Phone.Loop.RunUntilIdle(Screen.WaitsOnPerson))
+    if (!PhoneHost.Loop.RunUntilIdle(Screen.WaitsOnPerson))
         Console.WriteLine("(the app is still busy)");
 }
 
@@ -44,4 +44,4 @@ while (true)
     Settle();
 }
 var saving = Application.Current.SavePropertiesAsync();
-Phone.Loop.RunUntilIdle(() => saving.IsCompleted);
+PhoneHost.Loop.RunUntilIdle(() => saving.IsCompleted);
