@@ -285,17 +285,8 @@ public static class Screen
             PopupNavigation.PopAsync();
             return null;
         }
-        Page page = Application.Current.MainPage;
-        NavigationPage last = null;
-        while (page != null)
-        {
-            if (page is NavigationPage navigation)
-                page = (last = navigation).CurrentPage;
-            else if (page is IPageContainer<Page> container)
-                page = container.CurrentPage;
-            else
-                break;
-        }
+        Top(out _, out _);
+        var last = Shown.OfType<NavigationPage>().LastOrDefault();
         if (last == null || last.Navigation.NavigationStack.Count < 2)
             return "nothing to go back to";
         last.PopAsync();

@@ -52,25 +52,27 @@ public abstract class AppTest : IDisposable
         Settle();
     }
 
-    protected static Item Find(string text, int after = 0) =>
-        Screen.Items.Skip(after).FirstOrDefault(i => i.Text.Contains(text)) ?? throw new Xunit.Sdk.XunitException($"no \"{text}\" on\n{Screen.Draw()}");
+    /// <summary>The first item of the current screen whose text holds the given text.</summary>
+    protected static Item Find(string text)
+    {
+        Screen.Draw();
+        return Screen.Items.FirstOrDefault(i => i.Text.Contains(text)) ?? throw new Xunit.Sdk.XunitException($"no \"{text}\" on\n{Screen.Draw()}");
+    }
 
     protected static void Tap(string text)
     {
-        Screen.Draw();
         Do($"tap {Find(text).Number}");
     }
 
     /// <summary>Taps the list row that shows the text.</summary>
     protected static void TapRow(string text)
     {
-        Screen.Draw();
-        Do($"tap {Screen.Items.Take(Find(text).Number).Last(i => i.Text == "row").Number}");
+        var shown = Find(text);
+        Do($"tap {Screen.Items.Take(shown.Number).Last(i => i.Text == "row").Number}");
     }
 
     protected static void Type(string name, string text)
     {
-        Screen.Draw();
         Do($"type {Find($"entry {name} ").Number} {text}");
     }
 
