@@ -1,7 +1,8 @@
 // Part of the phone stand-in: what the phone platform (Android or iOS with Xamarin.Forms'
 // renderers) gives the app, which can't run here. One main thread runs the app's callbacks through
 // a SynchronizationContext that the phone's loop pumps; Application.Properties are kept in a JSON
-// file between launches; the dialer only prints the number it was asked to open.
+// file between launches, and the app's own files (Xamarin.Forms' image cache) in a folder under the
+// temp folder; the dialer only prints the number it was asked to open.
 using System.Collections.Concurrent;
 using System.Reflection;
 using System.Security.Cryptography;
@@ -105,7 +106,7 @@ public class PlatformServices : IPlatformServices
 
     public async Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => await new HttpClient().GetStreamAsync(uri, cancellationToken);
 
-    public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException("no isolated storage on the phone stand-in");
+    public IIsolatedStorageFile GetUserStoreForApplication() => new AppStore(Path.Combine(Path.GetTempPath(), "priridor-phone"));
 
     public void QuitApplication() => Environment.Exit(0);
 
@@ -117,6 +118,28 @@ public class PlatformServices : IPlatformServices
 
         protected override void DisableTimer() => timer?.Dispose();
     }
+}
+
+/// <summary>The app's own file store, kept in one folder as a phone keeps it for each app.</summary>
+public class AppStore : IIsolatedStorageFile
+{
+    readonly string root;
+
+    public AppStore(string root) => Directory.CreateDirectory(this.root = root);
+
+    string Full(string path) => Path.Combine(root, path);
+
+    public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Full(path)));
+
+    public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
+
+    public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
+
+    public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(Full(path))));
+
+    public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.Read);
+
+    public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) => Task.FromResult<Stream>(new FileStream(Full(path), mode, access, share));
 }
 
 public class SystemResources : ISystemResourcesProvider

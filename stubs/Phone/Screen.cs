@@ -146,7 +146,10 @@ public static class Screen
                 Line($"[{(box.Checked ? "x" : " ")}] {boxText}".TrimEnd());
                 return;
             case Image image:
-                if (tap != "")
+                // A named image is one its page sets, so it is shown even with no tap.
+                if (names.TryGetValue(image, out var imageName))
+                    Line($"image {imageName}: {Source(image.Source)}{tap}");
+                else if (tap != "")
                     Line($"image {Source(image.Source)}{tap}");
                 return;
             case ActivityIndicator busy:

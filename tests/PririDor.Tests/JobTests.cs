@@ -192,11 +192,15 @@ public class JobTests : AppTest
         Tap("Support");
         Tap("Partner [tap]");
         Do("answer s");
-        Tap("image camera.png");
+        Tap("image cameraicon");
         Do("answer Gallery");
+        Assert.Contains("image partnerpropic: picture", Shown);
         Tap("button \"save\"");
         var url = Assert.IsType<string>(Properties["CustPhoto"]);
         Assert.Equal(File.ReadAllBytes(Photo), new HttpClient().GetByteArrayAsync(url).Result);
-        Assert.Contains("image camera.png", Shown);
+        Do("back");
+        Tap("Partner [tap]");
+        Assert.Null(Screen.Dialog);
+        Assert.Contains($"image partnerpropic: {url}", Shown);
     }
 }
