@@ -198,6 +198,7 @@ public class JobTests : AppTest
         Tap("button \"save\"");
         var url = Assert.IsType<string>(Properties["CustPhoto"]);
         Assert.Equal(File.ReadAllBytes(Photo), new HttpClient().GetByteArrayAsync(url).Result);
+        Assert.Contains("image cameraicon: camera.png [tap]", Shown);
         Do("back");
         Tap("Partner [tap]");
         Assert.Null(Screen.Dialog);
