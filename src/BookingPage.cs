@@ -99,6 +99,8 @@ namespace PririDor {
                                 this.TimeEdit.Text = global::Xamarin.Forms.Application.Current.Properties["servTime"].ToString();
                             }
                         }
+                        // The prefilled postal code is checked once here, as on leaving the field.
+                        this.Pincodeunfocused(this.CustPincode, global::System.EventArgs.Empty);
                     }
                     else {
                         global::Xamarin.Forms.Application.Current.MainPage = new global::Xamarin.Forms.NavigationPage(new Home());
@@ -119,17 +121,16 @@ namespace PririDor {
         }
         
         private void BookingLink_Clicked(object s, global::System.EventArgs args) {
-            // Pincode is only set by the unfocus handler, so a postal code filled in from saved
-            // details counts as invalid until the user focuses and leaves that field once.
+            // Pincode is set by the unfocus handler, which the constructor also runs on a postal
+            // code filled in from saved details.
             if ((!(string.IsNullOrEmpty(this.CustName.Text) 
                         || (string.IsNullOrEmpty(this.CustPhone.Text) || !this.Pincode)))) {
                 // serviceFrom is cleared before the request is sent, so reopening this page
                 // afterwards sends the user to Home, even if the upload later fails.
                 global::Xamarin.Forms.Application.Current.Properties["serviceFrom"] = "";
-                // The date is turned into text with the current culture and cut at the first
-                // space, keeping only the date part; the server receives whatever date format that
-                // culture produces.
-                string[] date = global::System.Convert.ToString(this.BookingDate.Date).Split(new char[] {
+                // The date is turned into text with the invariant culture and cut at the first
+                // space, keeping only the date part, so the server always receives "MM/dd/yyyy".
+                string[] date = global::System.Convert.ToString(this.BookingDate.Date, global::System.Globalization.CultureInfo.InvariantCulture).Split(new char[] {
                             ' '}, 2);
                 global::System.Net.WebClient client = new global::System.Net.WebClient();
                 global::System.Uri uri = new global::System.Uri((global::System.String.Format(Constants.RestUrl, string.Empty) + "index.php"));
@@ -191,15 +192,14 @@ namespace PririDor {
                 // The reply must be a JSON object whose "records" token is the string "500"; only
                 // then does the app switch to the orders screen. Any other value leaves the page
                 // as it is, and a failed upload or unparsable body throws inside the try and is
-                // swallowed.
+                // shown as an alert.
                 if (((string)(global::Newtonsoft.Json.Linq.JObject.Parse(global::System.Text.Encoding.UTF8.GetString(e.Result)).SelectToken("records")) == "500")) {
                     global::Xamarin.Forms.Application.Current.MainPage = new global::Xamarin.Forms.NavigationPage(new OrderPage());
                 }
             }
             catch (global::System.Exception error) {
-                if ((error.InnerException != null)) {
-                    string pv = error.InnerException.Message;
-                }
+                string pv = (error.InnerException ?? error).Message;
+                this.DisplayAlert("Sorry", pv, "ok");
             }
         }
         
@@ -207,10 +207,8 @@ namespace PririDor {
             string val = (sender as Entry).Text;
             // A null text leaves Pincode and the error label unchanged.
             if ((val != null)) {
-                // The pattern accepts a sign and a decimal point, so "+12345" or "1.2345" pass the
-                // regex; the length test of six characters is what rejects most of those, though
-                // "+12345" still counts as valid.
-                if (global::System.Text.RegularExpressions.Regex.IsMatch(val, "^[-+]?[0-9]*\\.?[0-9]+$")) {
+                // The pattern accepts digits only, so "+12345" or "1.2345" fail the regex.
+                if (global::System.Text.RegularExpressions.Regex.IsMatch(val, "^[0-9]+$")) {
                     // Only exactly six characters are accepted: "560001" sets Pincode, "56001"
                     // does not.
                     if ((val.Length != 6)) {

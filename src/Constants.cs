@@ -5,7 +5,7 @@ namespace PririDor
         /// <summary>
         /// Base URLs end with a slash, so relative paths append directly.
         /// </summary>
-        public static string RestUrl = "http://service.example/functionAPI/";
-        public static string AdminUrl = "http://service.example/siteadmin/production/";
+        public static string RestUrl = "https://service.example/functionAPI/";
+        public static string AdminUrl = "https://service.example/siteadmin/production/";
     }
 }

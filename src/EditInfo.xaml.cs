@@ -99,9 +99,7 @@ namespace PririDor {
                    this.Navigation.PushAsync(new MyinfoPage());
                     }
                 }catch(Exception ex){
-                if(ex.InnerException!=null){
-                    string message=ex.InnerException.Message;
-                    }
+                    DisplayAlert("Sorry",(ex.InnerException??ex).Message,"ok");
                 }
         }
     }

@@ -53,7 +53,7 @@ namespace PririDor
             try
             {
                 // Reading e.Result throws when the download failed or was cancelled; the catch
-                // below then leaves the grid empty.
+                // below then shows why and leaves the grid empty.
                 string data = Encoding.UTF8.GetString(e.Result);
 
                 // The body must be a JSON array of favourites; a literal null body yields null, so
@@ -70,8 +70,8 @@ namespace PririDor
             }
             catch (Exception oException)
             {
-                var errMsg = oException.InnerException == null ? " " : oException.InnerException.Message;
-
+                var errMsg = (oException.InnerException ?? oException).Message;
+                DisplayAlert("Sorry", errMsg, "ok");
             }
         }
 

@@ -76,16 +76,15 @@ namespace PririDor
 				var str1 = "";
 				try
 				{
-					 // Reading e.Result throws when the request failed, leaving str1 empty, so the
-					 // JObject.Parse below throws in turn.
+					 // Reading e.Result throws when the request failed; the catch shows why and
+					 // stops here.
 					 str1 = Encoding.UTF8.GetString(e.Result);
 				}
 				catch (Exception ex)
 				{
-					if (ex.InnerException != null)
-					{
-						var Message = ex.InnerException.Message;
-					}
+					LoginError.IsVisible = true;
+					LoginErrorMsg.Text = (ex.InnerException ?? ex).Message;
+					return;
 				}
 				var result = JObject.Parse (str1);
 				// The server reports a sent mail as records "400"; any other value is shown as an
@@ -103,11 +102,8 @@ namespace PririDor
 			}
 			catch (Exception ex)
 			{
-				if (ex.InnerException != null)
-				{
-					var Message = ex.InnerException.Message;
-
-				}
+				LoginError.IsVisible = true;
+				LoginErrorMsg.Text = (ex.InnerException ?? ex).Message;
 			}
 		}
 

@@ -66,8 +66,8 @@ namespace PririDor
             try
             {
                 loaderStack.IsVisible = false;
-                // e.Result throws when the upload failed or was cancelled, which the catch below
-                // absorbs, leaving the list empty.
+                // e.Result throws when the upload failed or was cancelled; the catch below shows
+                // why and leaves the list empty.
                 string s = Encoding.UTF8.GetString(e.Result);
                 List<OrderListMap> myDeserializedObjList = (List<OrderListMap>)Newtonsoft.Json.JsonConvert.DeserializeObject(s, typeof(List<OrderListMap>));
                 // A JSON body of "null" deserializes to null, so the foreach throws and the list
@@ -80,10 +80,7 @@ namespace PririDor
             }
             catch (Exception exc)
             {
-                if (exc.InnerException != null)
-                {
-                    var innermsg = exc.InnerException.Message;
-                }
+                DisplayAlert("Sorry", (exc.InnerException ?? exc).Message, "ok");
             }
         }
 

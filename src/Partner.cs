@@ -96,8 +96,8 @@ namespace PririDor
 		{
 			try
 			{
-				// e.Result throws if the download failed or was cancelled. The catch swallows
-				// that, and the picker is left with no services.
+				// e.Result throws if the download failed or was cancelled. The catch shows why,
+				// and the picker is left with no services.
 				var postItems = JsonConvert.DeserializeObject<List<FavorServiceMap>>(Encoding.UTF8.GetString(e.Result));
 
                 foreach (FavorServiceMap _postItem in postItems)
@@ -112,11 +112,7 @@ namespace PririDor
 			}
 			catch (Exception ex)
 			{
-				var innerEx = ex.InnerException;
-				if (innerEx != null)
-				{
-					var msg = innerEx.Message;
-				}
+				DisplayAlert("Sorry", (ex.InnerException ?? ex).Message, "ok");
 			}
 		}
 
@@ -210,7 +206,7 @@ namespace PririDor
                 // The save button only becomes visible after a photo is chosen, so mediafile is
                 // expected to be set here. Otherwise the exception lands in the catch and is shown
                 // as an alert.
-                mediafile.GetStream().CopyTo(ms);
+                using (var stream = mediafile.GetStream()) stream.CopyTo(ms);
 
                 var imageContent = new ByteArrayContent(ms.ToArray());
 
@@ -228,8 +224,8 @@ namespace PririDor
                 formData.Add(imageContent);
                 HttpClient client = new HttpClient();
                 var response = await client.PostAsync(string.Format(Constants.RestUrl, string.Empty) + "mediaUpload.php", formData);
-                // A non-success status throws here, so those replies reach the catch and appear as
-                // an alert rather than returning false.
+                // A non-success status throws here, so those replies reach the catch, which shows
+                // the save button again and an alert rather than returning false.
                 response.EnsureSuccessStatusCode();
                 if (response.IsSuccessStatusCode)
                 {
@@ -249,6 +245,8 @@ namespace PririDor
             }
             catch (Exception ex)
             {
+                loaderStack.IsVisible = false;
+                savepropic.IsVisible = true;
                 await DisplayAlert("Sorry", ex.Message, "ok");
                 return false;
             }
@@ -267,22 +265,18 @@ namespace PririDor
                 string Service_ID = "";
                 try
                 {
-                    // With no service chosen, SelectedIndex is -1 and this indexing throws.
-                    // Service then stays empty, the button stays enabled, and the form is still
-                    // sent with an empty Service_ID.
+                    // With no service chosen, SelectedIndex is -1 and this indexing throws; the
+                    // catch then asks for a service and the form is not sent.
                     var selectedItem = PartnerServiceListView.Items[PartnerServiceListView.SelectedIndex];
                     // Items holds the display text from ItemDisplayBinding, which is Service_Name,
                     // so Service is a name rather than an ID.
                     Service = selectedItem;     
                     RegisterLink.IsEnabled = false;       
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    var innerEx = ex.InnerException;
-                    if (innerEx != null)
-                    {
-                        var msg = innerEx.Message;
-                    }
+                    DisplayAlert("Sorry", "Service required!", "ok");
+                    return;
                 }
                 if (!string.IsNullOrEmpty(CustAlterPhone.Text))
                 {
@@ -345,8 +339,7 @@ namespace PririDor
             RegisterLink.IsEnabled = true;
             try
             {
-				// e.Result throws if the request failed. The catch swallows that, and no message
-				// is shown.
+				// e.Result throws if the request failed. The catch shows that as an alert.
 				var postItems = JObject.Parse(Encoding.UTF8.GetString(e.Result)); 
                 var response = (string)postItems.SelectToken("records");
 
@@ -361,11 +354,7 @@ namespace PririDor
             }
             catch (Exception ex)
             {
-                var innerEx = ex.InnerException;
-                if (innerEx != null)
-                {
-                    var msg = innerEx.Message;
-                }
+                DisplayAlert("Sorry", (ex.InnerException ?? ex).Message, "ok");
             }
         }   
 

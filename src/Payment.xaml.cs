@@ -150,10 +150,9 @@ namespace PririDor
 
                     if (re != null)
                     {
-                        // The pattern allows an optional sign and a decimal point, and the length
-                        // check counts those characters too. "560001" passes, and so does
-                        // "-12345".
-                        bool name =  System.Text.RegularExpressions.Regex.IsMatch(re, @"^[-+]?[0-9]*\.?[0-9]+$");
+                        // The pattern allows digits only, and the length check wants six of them:
+                        // "560001" passes, "-12345" does not.
+                        bool name =  System.Text.RegularExpressions.Regex.IsMatch(re, @"^[0-9]+$");
                         
                         if (name == true)
                         {
@@ -215,10 +214,10 @@ namespace PririDor
                 // serviceFrom is cleared, so reopening this page without going through the service
                 // screen again redirects to Home.
                 Application.Current.Properties["serviceFrom"] = "";
-                // The picker date is turned into a string using the current culture and cut at the
-                // first space, which keeps only the date part. For example "d/M/yyyy h:mm:ss tt"
-                // becomes "d/M/yyyy". The sent format therefore follows the device culture.
-                string[] dat = Convert.ToString(BookingDate.Date).Split(new char[] { ' ' }, 2);
+                // The picker date is turned into a string using the invariant culture and cut at
+                // the first space, which keeps only the date part: "MM/dd/yyyy HH:mm:ss" becomes
+                // "MM/dd/yyyy", whatever the device culture.
+                string[] dat = Convert.ToString(BookingDate.Date, System.Globalization.CultureInfo.InvariantCulture).Split(new char[] { ' ' }, 2);
                 WebClient serviceBooking = new WebClient();
                 // RestUrl is formatted with an empty argument to get the base URL, and index.php
                 // is appended to it.
@@ -279,6 +278,7 @@ namespace PririDor
 
         void Client_UploadValuesCompleted(object sender, UploadValuesCompletedEventArgs e)
         {
+            (sender as WebClient).Dispose();
             // The button and loader are reset before parsing, so they recover even when the
             // request failed.
             BookingLink.IsEnabled = true;
@@ -286,8 +286,8 @@ namespace PririDor
             
             try
             {
-                // e.Result throws when the upload failed. That exception lands in the catch below
-                // and nothing is shown to the user.
+                // e.Result throws when the upload failed. That exception lands in the catch below,
+                // which shows it to the user.
                 var jObject = Newtonsoft.Json.Linq.JObject.Parse(Encoding.UTF8.GetString(e.Result));
                 string output = (string)jObject.SelectToken("records");
                 string ticketno = (string)jObject.SelectToken("ticketno");
@@ -295,19 +295,20 @@ namespace PririDor
                 // belong to a failed response.
                 Application.Current.Properties["ticketno"] = ticketno;
                 // A records value of "500" is the only response treated as a confirmed booking and
-                // the only one that shows the ticket popup.
+                // the only one that shows the ticket popup; any other is reported as a failure.
                 if (output == "500")
                 {
                     mypopupmethod(ticketno);
                 }
+                else
+                {
+                    DisplayAlert("Sorry", "Booking failed, please try again", "ok");
+                }
             }
             catch (Exception ex)
             {
-                if(ex.InnerException!=null)
-                {
-                    string error = ex.InnerException.Message;
-                }
-                
+                string error = (ex.InnerException ?? ex).Message;
+                DisplayAlert("Sorry", error, "ok");
             }
         }
         private async void mypopupmethod(string ticketno)
@@ -324,7 +325,7 @@ namespace PririDor
             string name = (sender as Entry).Text;
             if (name != null)
             {
-                bool cName = System.Text.RegularExpressions.Regex.IsMatch(name, @"^[-+]?[0-9]*\.?[0-9]+$");
+                bool cName = System.Text.RegularExpressions.Regex.IsMatch(name, @"^[0-9]+$");
                 if (cName == true)
                 {
                     if (name.Length == 6)

@@ -77,13 +77,13 @@ namespace PririDor
             // response, including a failed one.
             SignupLink.IsEnabled = true;
             loaderStack.IsVisible = false;
+            SignupErrorMsg.Text = SignupErrorMsgPhone.Text = SignupErrorMsg2.Text = "";
 
             // e.Result is the JSON response from the web service.
             try
             {
                 // e.Result throws when the upload failed or was cancelled; the catch below then
-                // swallows it, so a network error leaves the page silent with the button
-                // re-enabled.
+                // shows why, with the button re-enabled.
                 var token = JObject.Parse(Encoding.UTF8.GetString(e.Result));
                 var state = (String)token.SelectToken("records.state");
                 // "yes" here means a duplicate was found, not success; only the else branch can
@@ -95,7 +95,7 @@ namespace PririDor
                     var mailerror = (String)token.SelectToken("records.mailerror");
 
                     // Each duplicate writes its own label, so name, phone and e-mail clashes can
-                    // all show at once; labels from an earlier attempt are never cleared.
+                    // all show at once; labels from an earlier attempt are cleared above.
                     if (nameerror == "400")
                     {
                         SignupError.IsVisible = true;
@@ -131,11 +131,8 @@ namespace PririDor
             }
             catch (Exception ex)
             {
-                if(ex.InnerException != null)
-                {
-                    var message = ex.InnerException.Message;
-                }
-                 
+                SignupError.IsVisible = true;
+                SignupErrorMsg.Text = (ex.InnerException ?? ex).Message;
             }
         }
 

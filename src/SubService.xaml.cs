@@ -62,8 +62,8 @@ namespace PririDor
             {
                 loaderStack.IsVisible = false;
                 SubserviceListView.IsVisible = true;
-                // A failed request or malformed reply throws here and is swallowed below, leaving
-                // an empty, visible list with the loader hidden.
+                // A failed request or malformed reply throws here and is shown below, leaving an
+                // empty, visible list with the loader hidden.
                 List<Model.SubserviceListMap> RouteObj = JsonConvert.DeserializeObject<List<Model.SubserviceListMap>>(System.Text.Encoding.UTF8.GetString(e.Result));
                 foreach (var s in RouteObj)
                 {
@@ -73,10 +73,7 @@ namespace PririDor
             }
             catch (Exception ex)
             {
-                if (ex.InnerException != null)
-                {
-                    var rr = ex.InnerException.Message;
-                }
+                DisplayAlert("Sorry", (ex.InnerException ?? ex).Message, "ok");
             }
         }
         /// <summary>
@@ -103,9 +100,9 @@ namespace PririDor
             {
 
                 checkcount = --checkcount;
-                // Two items with the same name share a token, so unticking one removes both from
-                // the text while the total drops by only one cost.
-                checkedvalue = checkedvalue.Replace(" " + test + ",", "");
+                // Only the first matching token is removed, so of two items with the same name one
+                // stays in the text, as its cost stays in the total.
+                checkedvalue = checkedvalue.Remove(checkedvalue.IndexOf(" " + test + ",", StringComparison.Ordinal), test.Length + 2);
                 Totalcost = Totalcost - costvalue;
             }
             // With nothing ticked the warning shows again and the total returns to ₹0.
@@ -126,11 +123,10 @@ namespace PririDor
             {
                 if (!string.IsNullOrEmpty(checkedvalue))
                 {
-                    // The trailing comma is trimmed after the copy into the array, so payment
-                    // receives the text with the comma.
-                    serviceArray[3] = checkedvalue;
+                    // Payment receives the text without its trailing comma; checkedvalue keeps it,
+                    // so unticking and a later proceed still find each " name," token.
+                    serviceArray[3] = checkedvalue.Remove((checkedvalue.Length - 1));
                     serviceArray[4] = Convert.ToString(Totalcost);
-                    checkedvalue = checkedvalue.Remove((checkedvalue.Length - 1));
                     Navigation.PushAsync(new Payment(serviceArray,represent));
                 }
                 else
@@ -150,7 +146,7 @@ namespace PririDor
 
         void OnBackTapped(object sender, EventArgs args)
         {
-            Navigation.PushAsync(new PririDor.Home());
+            Navigation.PopAsync();
         }
         void OnCloseTapped(object sender, EventArgs args)
         {

@@ -1,3 +1,4 @@
+using System.Globalization;
 using PririDor.Phone;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
@@ -40,6 +41,9 @@ public class JobTests : AppTest
         Tap("button \"Sign Up\"");
         Assert.Contains("ann does exist", Shown);
         Assert.Contains("\"records\":{\"Cust_ID\":\"1\"", Post("functionAPI/index.php", "Action", "loginuser", "CustLogin", "ann", "CustPassword", "pw"));
+        StopServer();
+        Tap("button \"Sign Up\"");
+        Assert.Contains("Connection refused", Shown);
     }
 
     [Fact]
@@ -87,6 +91,8 @@ public class JobTests : AppTest
         Assert.Contains("₹400", Shown);
         Tap("[x] Tap Repair");
         Assert.Contains("₹250", Shown);
+        Tap("backs.png");
+        Assert.Single(((NavigationPage)Application.Current.MainPage).Navigation.NavigationStack);
     }
 
     [Fact]
@@ -94,11 +100,14 @@ public class JobTests : AppTest
     {
         SignedIn();
         OpenPayment("Tap Repair", "Leak Fixing");
+        Do("back");
+        Tap("[x] Leak Fixing");
+        Tap("Add To Order");
         Assert.Contains("entry CustName (YourName): ann", Shown);
         Type("CustPincode", "600001");
         Tap("Confirm Booking");
         Assert.Contains("Ticket No : PD1001", Shown);
-        Assert.Contains("\"Subservice_Name\":\" Tap Repair, Leak Fixing,\"", Post("functionAPI/index.php", "Action", "bookinglist", "CustID", "1"));
+        Assert.Contains("\"Subservice_Name\":\" Tap Repair\"", Post("functionAPI/index.php", "Action", "bookinglist", "CustID", "1"));
         Tap("button \"Ok\"");
         Assert.Empty(PopupNavigation.PopupStack);
         Assert.IsType<OrderPage>(Top);
@@ -123,10 +132,12 @@ public class JobTests : AppTest
         Tap("label \"Edit\"");
         Assert.Contains("label \"10:00:00\"", Shown);
         Do($"date {Find("date ").Number} 2027-03-04");
-        Tap("Confirm Booking");
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try { Tap("Confirm Booking"); }
+        finally { CultureInfo.CurrentCulture = culture; }
         Assert.Contains("Ticket No : PD1001", Shown);
-        var date = Convert.ToString(new DateTime(2027, 3, 4)).Split(' ')[0];
-        Assert.Contains($"\"BookingDate\":\"{date}\"", Post("functionAPI/index.php", "Action", "bookinglist", "CustID", "1"));
+        Assert.Contains("\"BookingDate\":\"03/04/2027\"", Post("functionAPI/index.php", "Action", "bookinglist", "CustID", "1"));
     }
 
     [Fact]
@@ -178,6 +189,9 @@ public class JobTests : AppTest
         Tap("Support");
         Tap("Partner [tap]");
         Do("answer s");
+        Tap("button \"Register\"");
+        Assert.Contains("alert: Sorry: Service required!", Shown);
+        Do("answer ok");
         Do($"pick {Find("picker Service").Number} 1");
         Tap("button \"Register\"");
         Assert.IsType<PartnerPopup>(Top);

@@ -9,13 +9,17 @@ namespace PririDor.Tests;
 public class RuleTests : AppTest
 {
     [Fact]
-    public void PaymentAcceptsAValidStoredPincodeAsFilled()
+    public void PaymentAndBookingPageAcceptAValidStoredPincodeAsFilled()
     {
         SignedIn("600001");
+        ((NavigationPage)Application.Current.MainPage).PushAsync(new BookingPage(new[] { "1", "", "", " Tap Repair" }, "custnewbooking"));
+        Tap("Confirm Booking");
+        Assert.Contains("label \"PD1001\"", Shown);
+        Tap("home.png");
         OpenPayment("Tap Repair");
         Assert.DoesNotContain("Pincode", Shown.Replace("entry CustPincode (Pincode)", ""));
         Tap("Confirm Booking");
-        Assert.Contains("Ticket No : PD1001", Shown);
+        Assert.Contains("Ticket No : PD1002", Shown);
     }
 
     [Fact]
@@ -80,7 +84,7 @@ public class RuleTests : AppTest
     }
 
     [Fact]
-    public void RepliesOtherThan500LeavePaymentAndPartnerAsTheyWere()
+    public void FailedRepliesAreShownAndLeavePaymentAndPartnerAsTheyWere()
     {
         SignedIn();
         var payment = new Payment(new[] { "99", "", "", " Tap Repair,", null }, "custupdatebooking");
@@ -89,6 +93,8 @@ public class RuleTests : AppTest
         Type("CustPhone", "900003");
         Type("CustPincode", "600001");
         Tap("Confirm Booking");
+        Assert.Contains("alert: Sorry: Booking failed, please try again", Shown);
+        Do("answer ok");
         Assert.Empty(PopupNavigation.PopupStack);
         Assert.Same(payment, ((NavigationPage)Application.Current.MainPage).CurrentPage);
         Assert.Contains("button \"Confirm Booking\"\n", Shown + "\n");
@@ -96,10 +102,18 @@ public class RuleTests : AppTest
         Tap("Support");
         Tap("Partner [tap]");
         Do("answer s");
+        Do($"pick {Find("picker Service").Number} 1");
         StopServer();
         Tap("button \"Register\"");
+        Assert.Contains("alert: Sorry: Connection refused", Shown);
+        Do("answer ok");
         Assert.Empty(PopupNavigation.PopupStack);
         Assert.Contains("button \"Register\"", Shown);
         Assert.DoesNotContain("(disabled)", Shown);
+        Do("back");
+        Do("back");
+        TapRow("Plumbing");
+        Assert.Contains("alert: Sorry: Connection refused", Shown);
+        Do("answer ok");
     }
 }
