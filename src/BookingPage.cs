@@ -17,16 +17,16 @@ namespace PririDor {
         
         private global::System.Collections.ObjectModel.ObservableCollection<global::PririDor.Model.SubserviceListMap> subserviceListItems;
         
-        private string serverid = "";
+        private string serviceId = "";
         
         /// <summary>
-        /// servDate must hold at least four items: index 0 is the service id and index 3 the
+        /// serviceDetails must hold at least four items: index 0 is the service id and index 3 the
         /// subservice name sent with the booking.
         /// </summary>
-        public BookingPage(string[] servDate, string represent) {
+        public BookingPage(string[] serviceDetails, string represent) {
             try {
-                this.serverid = servDate[0];
-                this.Subservice = servDate[3];
+                this.serviceId = serviceDetails[0];
+                this.Subservice = serviceDetails[3];
                 this.repstate = represent;
                 if (global::Xamarin.Forms.Application.Current.Properties.ContainsKey("CustID")) {
                     // A missing serviceFrom key throws here; the catch below shows an alert only
@@ -138,7 +138,7 @@ namespace PririDor {
                 reqparm.Add("Cust_ID", this.Cust_ID);
                 reqparm.Add("CustName", this.CustName.Text);
                 reqparm.Add("CustPhone", this.CustPhone.Text);
-                reqparm.Add("Service_ID", this.serverid);
+                reqparm.Add("Service_ID", this.serviceId);
                 reqparm.Add("Subservice_Name", this.Subservice);
                 reqparm.Add("BookingDate", date[0]);
                 reqparm.Add("BookingTime", global::System.Convert.ToString(this.BookingTime.Time));

@@ -46,7 +46,7 @@ namespace PririDor
                 Uri uri = new Uri(string.Format(Constants.RestUrl, string.Empty) + "index.php");
                 parameters.Add("CustID", CustId);
                 parameters.Add("Action", "bookinglist");
-                mClient.UploadValuesCompleted += MClient_DownloadDataCompleted;
+                mClient.UploadValuesCompleted += MClient_UploadValuesCompleted;
                 // Starts a POST of CustID and Action=bookinglist to index.php; the list fills in
                 // later, when the completed handler runs.
                 mClient.UploadValuesAsync(uri, parameters);
@@ -61,7 +61,7 @@ namespace PririDor
         /// Items are appended to the existing collection, so a second load would list every booking
         /// twice.
         /// </summary>
-        public void MClient_DownloadDataCompleted(Object sender, UploadValuesCompletedEventArgs e)
+        public void MClient_UploadValuesCompleted(Object sender, UploadValuesCompletedEventArgs e)
         {
             try
             {

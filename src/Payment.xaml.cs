@@ -27,21 +27,21 @@ namespace PririDor
             set { subserviceListItems = value; }
         }
 
-        private string serverid = "";
+        private string serviceId = "";
 
         /// <summary>
-        /// servDate must have at least five entries. Index 0 is the service id, 1 the service name,
-        /// 3 the subservice and 4 the total cost. A shorter array throws here, and the catch below
-        /// swallows it.
+        /// serviceDetails must have at least five entries. Index 0 is the service id, 1 the service
+        /// name, 3 the subservice and 4 the total cost. A shorter array throws here, and the catch
+        /// below swallows it.
         /// </summary>
-        public Payment(string[] servDate, string represent)
+        public Payment(string[] serviceDetails, string represent)
         {
             try
             {
-                serverid = servDate[0];
-                Service = servDate[1];
-                Subservice = servDate[3];
-                TotalCost = servDate[4];
+                serviceId = serviceDetails[0];
+                Service = serviceDetails[1];
+                Subservice = serviceDetails[3];
+                TotalCost = serviceDetails[4];
                 repstate = represent;
                 // Without a stored CustID the customer is not signed in, so the page sends them to
                 // Login instead of building the form.
@@ -226,7 +226,7 @@ namespace PririDor
                 ps.Add("Cust_ID", Cust_ID);
                 ps.Add("CustName", CustName.Text);
                 ps.Add("CustPhone", CustPhone.Text);
-                ps.Add("Service_ID", serverid);
+                ps.Add("Service_ID", serviceId);
                 ps.Add("Service_Name", Service);
                 ps.Add("Subservice_Name", Subservice);
                 ps.Add("TotalCost", TotalCost);

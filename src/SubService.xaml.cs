@@ -16,7 +16,7 @@ namespace PririDor
     {
         private WebClient mClient;
         private System.Uri mUrl;
-        private string serverid = "";
+        private string serviceId = "";
         private bool state;
         private string checkedvalue;
         private string[] serviceArray;
@@ -31,11 +31,11 @@ namespace PririDor
         /// Expects at least five elements: 0 = service id, 1 = name, 2 = banner source; 3 and 4 are
         /// overwritten with the selection and total before payment.
         /// </summary>
-        public SubService(string[] imagebanner)
+        public SubService(string[] serviceDetails)
         {
             InitializeComponent();
-            serviceArray = imagebanner;
-            serverid = serviceArray[0];
+            serviceArray = serviceDetails;
+            serviceId = serviceArray[0];
             ServiceName.Text = serviceArray[1];
             bannerimage.Source = serviceArray[2];
             Totalcosts.Text = "₹" + Convert.ToString(Totalcost);
@@ -50,13 +50,13 @@ namespace PririDor
             mUrl = new Uri(string.Format(Constants.AdminUrl, string.Empty) + "admin_function.php");
             parameters.Add("type", "getsubservicelist");
             parameters.Add("action", "getnormal");
-            parameters.Add("servid", serverid);
+            parameters.Add("servid", serviceId);
             // The handler is attached before the async upload starts, so the completion event
             // cannot be missed.
-            mClient.UploadValuesCompleted += MClient_DownloadDataCompleted;
+            mClient.UploadValuesCompleted += MClient_UploadValuesCompleted;
             mClient.UploadValuesAsync(mUrl, parameters);
         }
-        public void MClient_DownloadDataCompleted(object sender, UploadValuesCompletedEventArgs e)
+        public void MClient_UploadValuesCompleted(object sender, UploadValuesCompletedEventArgs e)
         {
             try
             {
@@ -64,8 +64,8 @@ namespace PririDor
                 SubserviceListView.IsVisible = true;
                 // A failed request or malformed reply throws here and is shown below, leaving an
                 // empty, visible list with the loader hidden.
-                List<Model.SubserviceListMap> RouteObj = JsonConvert.DeserializeObject<List<Model.SubserviceListMap>>(System.Text.Encoding.UTF8.GetString(e.Result));
-                foreach (var s in RouteObj)
+                List<Model.SubserviceListMap> subservices = JsonConvert.DeserializeObject<List<Model.SubserviceListMap>>(System.Text.Encoding.UTF8.GetString(e.Result));
+                foreach (var s in subservices)
                 {
                     SubserviceListItems.Add(s);
                 }
@@ -84,7 +84,7 @@ namespace PririDor
         {
 
             state = (sender as XLabs.Forms.Controls.CheckBox).Checked;
-            var test = (sender as XLabs.Forms.Controls.CheckBox).CheckedText;
+            var subserviceName = (sender as XLabs.Forms.Controls.CheckBox).CheckedText;
             var costvalue = Convert.ToInt32((sender as XLabs.Forms.Controls.CheckBox).DefaultText);
 
             if (state)
@@ -93,7 +93,7 @@ namespace PririDor
                 checkcount = ++checkcount;
                 // Each item is stored as " name," so unticking can remove exactly that token;
                 // ticking "Tap" then "Leak" gives " Tap, Leak,".
-                checkedvalue = checkedvalue + " " + test + ",";
+                checkedvalue = checkedvalue + " " + subserviceName + ",";
                 Totalcost = Totalcost + costvalue;
             }
             else
@@ -102,7 +102,7 @@ namespace PririDor
                 checkcount = --checkcount;
                 // Only the first matching token is removed, so of two items with the same name one
                 // stays in the text, as its cost stays in the total.
-                checkedvalue = checkedvalue.Remove(checkedvalue.IndexOf(" " + test + ",", StringComparison.Ordinal), test.Length + 2);
+                checkedvalue = checkedvalue.Remove(checkedvalue.IndexOf(" " + subserviceName + ",", StringComparison.Ordinal), subserviceName.Length + 2);
                 Totalcost = Totalcost - costvalue;
             }
             // With nothing ticked the warning shows again and the total returns to ₹0.
