@@ -7,7 +7,7 @@ namespace PririDor {
     [global::Xamarin.Forms.Xaml.XamlCompilation(global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
     public partial class BookingPage : global::Xamarin.Forms.ContentPage {
         
-        private bool Pincode;
+        private bool PincodeValid;
         
         private string repstate;
         
@@ -121,10 +121,10 @@ namespace PririDor {
         }
         
         private void BookingLink_Clicked(object s, global::System.EventArgs args) {
-            // Pincode is set by the unfocus handler, which the constructor also runs on a postal
-            // code filled in from saved details.
+            // PincodeValid is set by the unfocus handler, which the constructor also runs on a
+            // postal code filled in from saved details.
             if ((!(string.IsNullOrEmpty(this.CustName.Text) 
-                        || (string.IsNullOrEmpty(this.CustPhone.Text) || !this.Pincode)))) {
+                        || (string.IsNullOrEmpty(this.CustPhone.Text) || !this.PincodeValid)))) {
                 // serviceFrom is cleared before the request is sent, so reopening this page
                 // afterwards sends the user to Home, even if the upload later fails.
                 global::Xamarin.Forms.Application.Current.Properties["serviceFrom"] = "";
@@ -170,7 +170,7 @@ namespace PririDor {
                         this.CustPhone.Focus();
                     }
                     else {
-                        if ((this.Pincode == false)) {
+                        if ((this.PincodeValid == false)) {
                             this.BookingError.IsVisible = true;
                             this.BookingErrorMsg.Text = "Pincode not valid";
                             this.CustPincode.Focus();
@@ -205,33 +205,32 @@ namespace PririDor {
         
         public void Pincodeunfocused(object sender, global::System.EventArgs e) {
             string val = (sender as Entry).Text;
-            // A null text leaves Pincode and the error label unchanged.
+            // A null text leaves PincodeValid and the error label unchanged.
             if ((val != null)) {
                 // The pattern accepts digits only, so "+12345" or "1.2345" fail the regex.
                 if (global::System.Text.RegularExpressions.Regex.IsMatch(val, "^[0-9]+$")) {
-                    // Only exactly six characters are accepted: "560001" sets Pincode, "56001"
-                    // does not.
+                    // Only exactly six characters are accepted: "560001" sets PincodeValid,
+                    // "56001" does not.
                     if ((val.Length != 6)) {
                         this.BookingError.IsVisible = true;
                         this.BookingErrorMsg.Text = "not a valid Pincode";
-                        this.Pincode = false;
+                        this.PincodeValid = false;
                     }
                     else {
                         this.BookingError.IsVisible = false;
                         this.BookingErrorMsg.Text = "";
-                        this.Pincode = true;
+                        this.PincodeValid = true;
                     }
                 }
                 else {
                     this.BookingError.IsVisible = true;
                     this.BookingErrorMsg.Text = "not a valid Pincode";
-                    this.Pincode = false;
+                    this.PincodeValid = false;
                 }
             }
         }
         
         public void Pincodefocused(object sender, global::System.EventArgs e) {
-            string val = (sender as Entry).Text;
             // Focusing the field clears any shown error, including ones set by the booking button.
             this.BookingError.IsVisible = false;
             this.BookingErrorMsg.Text = "";

@@ -17,7 +17,7 @@ namespace PririDor
     public partial class Payment : TabbedPage
     {
         private Popups _confirmPopup;
-        private bool Pincode;
+        private bool PincodeValid;
         string repstate,Cust_ID, Subservice, Service,TotalCost;
         private ObservableCollection<SubserviceListMap> subserviceListItems;
 
@@ -144,37 +144,37 @@ namespace PririDor
                         Application.Current.MainPage = new NavigationPage(new Home());
                     }
                     // The prefilled pincode is validated once here, so a saved valid pincode lets
-                    // the customer book without touching the field. If it is null, Pincode keeps
-                    // its default of false.
-                    string re = CustPincode.Text;
+                    // the customer book without touching the field. If it is null, PincodeValid
+                    // keeps its default of false.
+                    string pincode = CustPincode.Text;
 
-                    if (re != null)
+                    if (pincode != null)
                     {
                         // The pattern allows digits only, and the length check wants six of them:
                         // "560001" passes, "-12345" does not.
-                        bool name =  System.Text.RegularExpressions.Regex.IsMatch(re, @"^[0-9]+$");
+                        bool digitsOnly =  System.Text.RegularExpressions.Regex.IsMatch(pincode, @"^[0-9]+$");
                         
-                        if (name == true)
+                        if (digitsOnly == true)
                         {
-                            if (re.Length == 6)
+                            if (pincode.Length == 6)
                             {
                                 BookingError.IsVisible = false;
                                 BookingErrorMsg.Text = "";
-                                Pincode = true;
+                                PincodeValid = true;
                             }
                             else
                             {
                                
                                 BookingError.IsVisible = true;
                                 BookingErrorMsg.Text = "not a valid Pincode";
-                                Pincode = false;
+                                PincodeValid = false;
                             }
                         }
                         else
                         {
                             BookingError.IsVisible = true;
                             BookingErrorMsg.Text = "not a valid Pincode";
-                            Pincode = false;
+                            PincodeValid = false;
                         }
                     }
 
@@ -204,7 +204,7 @@ namespace PririDor
 
             // Name, phone and a validated pincode are the only fields required. The other fields
             // may be empty.
-            if (!string.IsNullOrEmpty(CustName.Text) && !string.IsNullOrEmpty(CustPhone.Text) && Pincode==true)
+            if (!string.IsNullOrEmpty(CustName.Text) && !string.IsNullOrEmpty(CustPhone.Text) && PincodeValid==true)
             {
                 // The button stays disabled until the upload completes, which blocks duplicate
                 // bookings from repeated taps.
@@ -263,7 +263,7 @@ namespace PririDor
                     BookingErrorMsg.Text = "Phone Number required!";
                     CustPhone.Focus();
                 }
-                else if (Pincode == false)
+                else if (PincodeValid == false)
                 {
                     BookingError.IsVisible = true;
                     BookingErrorMsg.Text = "Pincode not valid";
@@ -316,37 +316,37 @@ namespace PririDor
             await Navigation.PushPopupAsync(new Popups(ticketno));
         }
         /// <summary>
-        /// Runs when the pincode field loses focus and sets the Pincode flag that
+        /// Runs when the pincode field loses focus and sets the PincodeValid flag that
         /// BookingLink_Clicked checks. It applies the same rule as the constructor. A null text
         /// leaves the flag unchanged.
         /// </summary>
         public void Pincodeunfocused(object sender, EventArgs e)
         {
-            string name = (sender as Entry).Text;
-            if (name != null)
+            string pincode = (sender as Entry).Text;
+            if (pincode != null)
             {
-                bool cName = System.Text.RegularExpressions.Regex.IsMatch(name, @"^[0-9]+$");
-                if (cName == true)
+                bool digitsOnly = System.Text.RegularExpressions.Regex.IsMatch(pincode, @"^[0-9]+$");
+                if (digitsOnly == true)
                 {
-                    if (name.Length == 6)
+                    if (pincode.Length == 6)
                     {
                         BookingError.IsVisible = false;
                         BookingErrorMsg.Text = "";
-                        Pincode = true;
+                        PincodeValid = true;
                     }
                     else
                     {
 
                         BookingError.IsVisible = true;
                         BookingErrorMsg.Text = "not a valid Pincode";
-                        Pincode = false;
+                        PincodeValid = false;
                     }
                 }
                 else
                 {
                     BookingError.IsVisible = true;
                     BookingErrorMsg.Text = "not a valid Pincode";
-                    Pincode = false;
+                    PincodeValid = false;
                 }
             }
         }
@@ -356,7 +356,6 @@ namespace PririDor
         /// </summary>
         public void Pincodefocused(object sender, EventArgs e)
         {
-            string name = (sender as Entry).Text;
             BookingError.IsVisible = false;
             BookingErrorMsg.Text = "";
         }
