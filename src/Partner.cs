@@ -23,7 +23,7 @@ namespace PririDor
 {
     public partial class Partner : ContentPage
     {
-		private PartnerPopup _partnermPopup;
+		private PartnerPopup _partnerPopup;
 
 		private WebClient mClient; //client instantiated for web requests
 		private Uri mUrl; // URL variable for you webservice or doc 
@@ -43,7 +43,7 @@ namespace PririDor
         public Partner ()
 		{
             InitializeComponent ();
-			_partnermPopup = new PartnerPopup ();
+			_partnerPopup = new PartnerPopup ();
 			RegisterLink.Clicked += RegisterLink_Clicked;
 			savepropic.Clicked += async (s, e) => await ImageUploadlink_Clicked(s, e);
 
@@ -267,10 +267,9 @@ namespace PririDor
                 {
                     // With no service chosen, SelectedIndex is -1 and this indexing throws; the
                     // catch then asks for a service and the form is not sent.
-                    var selectedItem = PartnerServiceListView.Items[PartnerServiceListView.SelectedIndex];
                     // Items holds the display text from ItemDisplayBinding, which is Service_Name,
                     // so Service is a name rather than an ID.
-                    Service = selectedItem;     
+                    Service = PartnerServiceListView.Items[PartnerServiceListView.SelectedIndex];
                     RegisterLink.IsEnabled = false;       
                 }
                 catch (Exception)
@@ -315,20 +314,20 @@ namespace PririDor
 
                 var client = new WebClient();
                 var uri = new Uri(string.Format(Constants.RestUrl, string.Empty) + "index.php");
-                NameValueCollection questions = new NameValueCollection();
-                questions.Add("Cust_ID", Cust_ID);
-                questions.Add("CustName", CustName.Text);
-				questions.Add("Provider_Company", CompName.Text);
-                questions.Add("CustPhone", phones);
-                questions.Add("Service_ID", Service_ID);
-				questions.Add("CustAddress", CustAddress.Text); 
-                questions.Add("CustEmail", CustEmail.Text);
-                questions.Add("CustPincode", CustPincode.Text);
-                questions.Add("Action", "custaspartner");
+                NameValueCollection parameters = new NameValueCollection();
+                parameters.Add("Cust_ID", Cust_ID);
+                parameters.Add("CustName", CustName.Text);
+				parameters.Add("Provider_Company", CompName.Text);
+                parameters.Add("CustPhone", phones);
+                parameters.Add("Service_ID", Service_ID);
+				parameters.Add("CustAddress", CustAddress.Text); 
+                parameters.Add("CustEmail", CustEmail.Text);
+                parameters.Add("CustPincode", CustPincode.Text);
+                parameters.Add("Action", "custaspartner");
                 client.UploadValuesCompleted += Client_UploadValuesCompleted;
                 // The completion handler is attached before the request starts, so the reply
                 // cannot arrive unhandled.
-                client.UploadValuesAsync(uri, questions);
+                client.UploadValuesAsync(uri, parameters);
             }
         }
 
@@ -348,7 +347,7 @@ namespace PririDor
                 // missing key, gives no feedback.
                 if (response == "500")
                 {
-                    partnerpopupmethod();
+                    ShowPartnerPopup();
                 }
                 
             }
@@ -358,10 +357,10 @@ namespace PririDor
             }
         }   
 
-        private async void partnerpopupmethod()
+        private async void ShowPartnerPopup()
         {
             // The same popup instance from the constructor is pushed on every matching reply.
-            await Navigation.PushPopupAsync(_partnermPopup);
+            await Navigation.PushPopupAsync(_partnerPopup);
         }
     }
 }

@@ -298,7 +298,7 @@ namespace PririDor
                 // the only one that shows the ticket popup; any other is reported as a failure.
                 if (output == "500")
                 {
-                    mypopupmethod(ticketno);
+                    ShowTicketPopup(ticketno);
                 }
                 else
                 {
@@ -311,7 +311,7 @@ namespace PririDor
                 DisplayAlert("Sorry", error, "ok");
             }
         }
-        private async void mypopupmethod(string ticketno)
+        private async void ShowTicketPopup(string ticketno)
         {
             await Navigation.PushPopupAsync(new Popups(ticketno));
         }
