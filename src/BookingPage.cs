@@ -90,7 +90,7 @@ namespace PririDor {
                                 this.CustPincode.Text = global::Xamarin.Forms.Application.Current.Properties["servPincode"].ToString();
                             }
                             if (global::Xamarin.Forms.Application.Current.Properties.ContainsKey("servID")) {
-                                string fgg = global::Xamarin.Forms.Application.Current.Properties["servID"].ToString();
+                                global::Xamarin.Forms.Application.Current.Properties["servID"].ToString();
                             }
                             if (global::Xamarin.Forms.Application.Current.Properties.ContainsKey("servDate")) {
                                 this.DateEdit.Text = global::Xamarin.Forms.Application.Current.Properties["servDate"].ToString();
@@ -114,8 +114,7 @@ namespace PririDor {
             }
             catch (global::System.Exception error) {
                 if ((error.InnerException != null)) {
-                    string pv = error.InnerException.Message;
-                    this.DisplayAlert("Sorry", pv, "ok");
+                    this.DisplayAlert("Sorry", error.InnerException.Message, "ok");
                 }
             }
         }
@@ -198,8 +197,7 @@ namespace PririDor {
                 }
             }
             catch (global::System.Exception error) {
-                string pv = (error.InnerException ?? error).Message;
-                this.DisplayAlert("Sorry", pv, "ok");
+                this.DisplayAlert("Sorry", (error.InnerException ?? error).Message, "ok");
             }
         }
         

@@ -70,8 +70,7 @@ namespace PririDor
             }
             catch (Exception oException)
             {
-                var errMsg = (oException.InnerException ?? oException).Message;
-                DisplayAlert("Sorry", errMsg, "ok");
+                DisplayAlert("Sorry", (oException.InnerException ?? oException).Message, "ok");
             }
         }
 

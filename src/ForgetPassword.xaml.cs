@@ -34,8 +34,7 @@ namespace PririDor
 			{
 				if (ex.InnerException != null)
 				{
-					var Message = ex.InnerException.Message;
-					DisplayAlert("Sorry", Message, "ok");
+					DisplayAlert("Sorry", ex.InnerException.Message, "ok");
 				}
 			}
 		}
@@ -73,12 +72,12 @@ namespace PririDor
 			{
 				ForgetLink.IsEnabled = true;
 				loaderStack.IsVisible = false;
-				var str1 = "";
+				var reply = "";
 				try
 				{
 					 // Reading e.Result throws when the request failed; the catch shows why and
 					 // stops here.
-					 str1 = Encoding.UTF8.GetString(e.Result);
+					 reply = Encoding.UTF8.GetString(e.Result);
 				}
 				catch (Exception ex)
 				{
@@ -86,7 +85,7 @@ namespace PririDor
 					LoginErrorMsg.Text = (ex.InnerException ?? ex).Message;
 					return;
 				}
-				var result = JObject.Parse (str1);
+				var result = JObject.Parse (reply);
 				// The server reports a sent mail as records "400"; any other value is shown as an
 				// unknown login.
 				if (((string)result.SelectToken ("records")) == "400") {

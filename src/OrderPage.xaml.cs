@@ -68,11 +68,10 @@ namespace PririDor
                 loaderStack.IsVisible = false;
                 // e.Result throws when the upload failed or was cancelled; the catch below shows
                 // why and leaves the list empty.
-                string s = Encoding.UTF8.GetString(e.Result);
-                List<OrderListMap> myDeserializedObjList = (List<OrderListMap>)Newtonsoft.Json.JsonConvert.DeserializeObject(s, typeof(List<OrderListMap>));
+                List<OrderListMap> bookings = JsonConvert.DeserializeObject<List<OrderListMap>>(Encoding.UTF8.GetString(e.Result));
                 // A JSON body of "null" deserializes to null, so the foreach throws and the list
                 // stays empty.
-                foreach (var item in myDeserializedObjList)
+                foreach (var item in bookings)
                 {
                     OrderListItems.Add(item);
                 }
@@ -115,8 +114,7 @@ namespace PririDor
                 }
             }
             // Payment receives "custupdatebooking" to know it is updating an existing booking.
-            var sub = "custupdatebooking";
-            Navigation.PushAsync(new Payment(servdetails, sub));
+            Navigation.PushAsync(new Payment(servdetails, "custupdatebooking"));
         }
 
         void OnHomeTapped(object sender, EventArgs args)

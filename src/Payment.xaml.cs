@@ -191,8 +191,7 @@ namespace PririDor
                 // are dropped silently.
                 if(ex.InnerException!=null)
                 {
-                    string error = ex.InnerException.Message;
-                    DisplayAlert("Sorry", error, "ok");
+                    DisplayAlert("Sorry", ex.InnerException.Message, "ok");
                 }
                 
             }
@@ -307,8 +306,7 @@ namespace PririDor
             }
             catch (Exception ex)
             {
-                string error = (ex.InnerException ?? ex).Message;
-                DisplayAlert("Sorry", error, "ok");
+                DisplayAlert("Sorry", (ex.InnerException ?? ex).Message, "ok");
             }
         }
         private async void ShowTicketPopup(string ticketno)

@@ -117,11 +117,6 @@ namespace PririDor
                 }
                 else
                 {
-                    var Cust_Name = (String)token.SelectToken("records.Cust_Name");
-                    var Cust_Phone = (String)token.SelectToken("records.Cust_Phone");
-                    var Cust_Email = (String)token.SelectToken("records.Cust_Email");
-                    var Cust_Password = (String)token.SelectToken("records.Cust_Password");
-
                     if ((String)token.SelectToken("status")  == "OK")
                     {
                         Navigation.PushAsync(new Login());

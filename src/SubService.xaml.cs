@@ -90,7 +90,7 @@ namespace PririDor
             if (state)
             {
 
-                checkcount = ++checkcount;
+                checkcount++;
                 // Each item is stored as " name," so unticking can remove exactly that token;
                 // ticking "Tap" then "Leak" gives " Tap, Leak,".
                 checkedvalue = checkedvalue + " " + subserviceName + ",";
@@ -99,7 +99,7 @@ namespace PririDor
             else
             {
 
-                checkcount = --checkcount;
+                checkcount--;
                 // Only the first matching token is removed, so of two items with the same name one
                 // stays in the text, as its cost stays in the total.
                 checkedvalue = checkedvalue.Remove(checkedvalue.IndexOf(" " + subserviceName + ",", StringComparison.Ordinal), subserviceName.Length + 2);
@@ -138,8 +138,7 @@ namespace PririDor
             {
                 if (e.InnerException != null)
                 {
-                    var error = e.InnerException.Message;
-                    DisplayAlert("Sorry", error, "ok");
+                    DisplayAlert("Sorry", e.InnerException.Message, "ok");
                 }
             }
         }
