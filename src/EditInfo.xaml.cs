@@ -1,5 +1,4 @@
 namespace PririDor {
-    using PririDor;
     using System;
     using Xamarin.Forms;
     using Xamarin.Forms.Xaml;

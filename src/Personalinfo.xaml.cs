@@ -1,8 +1,6 @@
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 
-using Xamarin.Forms.Xaml;
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 namespace PririDor
 {
 	[XamlCompilation(XamlCompilationOptions.Compile)]

@@ -7,7 +7,6 @@ using System.Net;
 using System.Text;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static PririDor.Home;
 
 namespace PririDor
 {
