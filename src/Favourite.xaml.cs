@@ -58,10 +58,10 @@ namespace PririDor
 
                 // The body must be a JSON array of favourites; a literal null body yields null, so
                 // the loop throws and is caught.
-                var favorbookmap = JsonConvert.DeserializeObject<List<FavorBookMap>>(data);
-                foreach (FavorBookMap response in favorbookmap)
+                var favourites = JsonConvert.DeserializeObject<List<FavorBookMap>>(data);
+                foreach (FavorBookMap favourite in favourites)
                 {
-                    ServiceListItems.Add(response);
+                    ServiceListItems.Add(favourite);
                 }
 
                 // The source is set only after every item is added, so the grid binds the full
@@ -95,14 +95,14 @@ namespace PririDor
 
             List<FavorBookMap> servicefav = ServiceListItems.ToList();
 
-            foreach (FavorBookMap response in servicefav)
+            foreach (FavorBookMap favourite in servicefav)
             {
                 // If several favourites share an id, the last one's name and image win.
-                if (response.Service_ID == Service_ID)
+                if (favourite.Service_ID == Service_ID)
                 {
                     servicedata[0] = Service_ID;
-                    servicedata[1] = response.Service_Name;
-                    servicedata[2] = response.Service_Image;
+                    servicedata[1] = favourite.Service_Name;
+                    servicedata[2] = favourite.Service_Image;
                 }
             }
 

@@ -98,11 +98,11 @@ namespace PririDor
 			{
 				// e.Result throws if the download failed or was cancelled. The catch shows why,
 				// and the picker is left with no services.
-				var postItems = JsonConvert.DeserializeObject<List<FavorServiceMap>>(Encoding.UTF8.GetString(e.Result));
+				var services = JsonConvert.DeserializeObject<List<FavorServiceMap>>(Encoding.UTF8.GetString(e.Result));
 
-                foreach (FavorServiceMap _postItem in postItems)
+                foreach (FavorServiceMap service in services)
                 {
-                    ServiceListItems.Add(_postItem);
+                    ServiceListItems.Add(service);
                 }
 
 
@@ -231,11 +231,11 @@ namespace PririDor
                 {
 					loaderStack.IsVisible = false;
                     cameraicon.IsVisible = true;
-                    var d = await response.Content.ReadAsStringAsync();
+                    var body = await response.Content.ReadAsStringAsync();
                     // The reply body is parsed as JSON, and its string form is stored as
                     // "CustPhoto". The constructor uses that value as the image source the next
                     // time the page opens.
-                    var json = JsonConvert.DeserializeObject(d);
+                    var json = JsonConvert.DeserializeObject(body);
                     Application.Current.Properties["CustPhoto"] = Convert.ToString(json);
                     return true;
                 }
@@ -304,11 +304,11 @@ namespace PririDor
                 var list = ServiceListItems.ToList();
                 // The ID is looked up by name. If two services share a name, the last one in the
                 // list wins; if none match, Service_ID stays empty.
-                foreach (FavorServiceMap _postItem in list)
+                foreach (FavorServiceMap service in list)
                 {
-                    if (_postItem.Service_Name == Service)
+                    if (service.Service_Name == Service)
                     {
-                        Service_ID = _postItem.Service_ID;
+                        Service_ID = service.Service_ID;
                     }
                 }
 
@@ -339,13 +339,13 @@ namespace PririDor
             try
             {
 				// e.Result throws if the request failed. The catch shows that as an alert.
-				var postItems = JObject.Parse(Encoding.UTF8.GetString(e.Result)); 
-                var response = (string)postItems.SelectToken("records");
+				var reply = JObject.Parse(Encoding.UTF8.GetString(e.Result)); 
+                var records = (string)reply.SelectToken("records");
 
 
                 // The popup appears only when "records" equals "500". Any other reply, or a
                 // missing key, gives no feedback.
-                if (response == "500")
+                if (records == "500")
                 {
                     ShowPartnerPopup();
                 }
